@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class AdvParser
+    public class AdvParser : PageParser
+    {
+        //constructor AdvParser()
+        public AdvParser()
+        {
+        }
+    }
+}

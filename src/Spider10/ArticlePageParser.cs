@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class ArticlePageParser
+    public class ArticlePageParser : PageParser
+    {
+        //constructor ArticlePageParser()
+        public ArticlePageParser()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections;
+
+namespace SpiderLib
+{
+    //class BufferLinkManager
+    public class BufferLinkManager:LinkManager
+    {
+        //constructor BufferLinkManager()
+        public BufferLinkManager(ArrayList startList)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class DbPPSP
+    public class DbPPSP : PageProSettingParser
+    {
+        //constructor DbPPSP()
+        public DbPPSP()
+        {
+        }
+    }
+}

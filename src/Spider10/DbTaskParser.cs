@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class DbTaskParser
+    public class DbTaskParser : TaskParser
+    {
+        //public DbTaskParser()
+        public DbTaskParser()
+        {
+        }
+    }
+}

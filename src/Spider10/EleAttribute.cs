@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class EleAttribute
+    public class EleAttribute
+    {
+        //constructor EleAttribute()
+        public EleAttribute()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class EleAttributes
+    public class EleAttributes
+    {
+        //constructor EleAttributes()
+        public EleAttributes()
+        {
+        }
+    }
+}

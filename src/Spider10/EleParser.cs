@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class EleParser
+    public class EleParser : PageParser
+    {
+        //constructor EleParser()
+        public EleParser()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class IniPPSP
+    public class IniPPSP : PageProSettingParser
+    {
+        //constructor IniPPSP()
+        public IniPPSP()
+        {
+        }
+    }
+}

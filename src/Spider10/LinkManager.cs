@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class LinkManager
+    public class LinkManager
+    {
+        //constructor LinkManager()
+        public LinkManager()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SpiderLib
+{
+    //enum LinkManagerType
+    public enum LinkManagerType
+    {
+        normal,
+        buffer
+    };
+}

@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class NormalSpiderWorker
+    public class NormalSpiderWorker : SpiderWorker
+    {
+        //constructor NormalSpiderWorker()
+        public NormalSpiderWorker()
+        {
+        }
+    }
+}

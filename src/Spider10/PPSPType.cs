@@ -1,0 +1,10 @@
+namespace SpiderLib
+{
+    //enum PPSPType
+    public enum PPSPType
+    {
+        ini,
+        xml,
+        db
+    };
+}

@@ -1,0 +1,13 @@
+namespace SpiderLib
+{
+    //enum PageParserType
+    public enum PageParserType
+    {
+        url,
+        source,
+        ele,
+        text,
+        adv,
+        article
+    };
+}

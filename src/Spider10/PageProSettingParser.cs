@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class PageProSettingParser
+    public class PageProSettingParser
+    {
+        //constructor PageProSettingParser()
+        public PageProSettingParser()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SpiderLib
+{
+    //enum SearchType
+    public enum SearchType
+    {
+        instation,
+        global,
+        customize
+    };
+}

@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class SourceParser
+    public class SourceParser : PageParser
+    {
+        //constructor SourceParser()
+        public SourceParser()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SpiderLib
+{
+    //enum SpiderState
+    public enum SpiderState
+    {
+        running,
+        pause,
+        stop
+    };
+}

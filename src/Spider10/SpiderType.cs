@@ -1,0 +1,9 @@
+namespace SpiderLib
+{
+    //enum SpiderType
+    public enum SpiderType
+    {
+        online,
+        offline
+    };
+}

@@ -1,0 +1,9 @@
+namespace SpiderLib
+{
+    //enum SpiderWorkerStatus
+    public enum SpiderWorkerStatus
+    {
+        waiting,
+        running
+    };
+}

@@ -1,0 +1,10 @@
+namespace SpiderLib
+{
+    //enum TaskParserType
+    public enum TaskParserType
+    {
+        ini,
+        xml,
+        db
+    };
+}

@@ -1,0 +1,9 @@
+namespace SpiderLib
+{
+    //enum TaskType
+    public enum TaskType
+    {
+        downloader,
+        agent,
+    }
+}

@@ -1,0 +1,12 @@
+namespace SpiderLib
+{
+    //class TempLibManager
+    public class TempLibManager
+    {
+
+        //constructor TempLibManager()
+        public TempLibManager()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace SpiderLib
+{
+    //class TextParser
+    public class TextParser : PageParser
+    {
+
+        //constructor TextParser()
+        public TextParser()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class TimeManager
+    public class TimeManager
+    {
+        //constructor TimeManager()
+        public TimeManager()
+        { 
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class UpdateParser
+    public class UpdateParser : PageParser
+    {
+        //constructor UpdateParser()
+        public UpdateParser()
+        {
+        }
+    }
+}

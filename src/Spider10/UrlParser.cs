@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class UrlParser
+    public class UrlParser : PageParser
+    {
+        //constructor UrlParser()
+        public UrlParser()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class UrlProSetting
+    public class UrlProSetting
+    {
+        //constructor UrlProSetting()
+        public UrlProSetting()
+        {
+        }
+    }
+}

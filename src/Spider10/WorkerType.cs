@@ -1,0 +1,9 @@
+namespace SpiderLib
+{
+    //enum WorkerType
+    public enum WorkerType
+    {
+        normalWorker,
+        specialWorker
+    } ;
+}

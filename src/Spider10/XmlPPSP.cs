@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class XmlPPSP
+    public class XmlPPSP : PageProSettingParser
+    {
+        //constructor XmlPPSP()
+        public XmlPPSP()
+        {
+        }
+    }
+}

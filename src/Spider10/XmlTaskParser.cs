@@ -1,0 +1,11 @@
+namespace SpiderLib
+{
+    //class XmlTaskParser
+    public class XmlTaskParser : TaskParser
+    {
+        //constructor XmlTaskParser()
+        public XmlTaskParser()
+        {
+        }
+    }
+}
