@@ -96,6 +96,11 @@ namespace SpiderLib
 			get{ return _text;}
 		}
 
+		public string sourceCode
+		{
+			get{ return _sourceCode;}
+		}
+
 		public string fileName
 		{
 			get { return _fileName;}
@@ -396,7 +401,7 @@ namespace SpiderLib
 			}
 
 			//store the links
-			System.IO.StreamWriter sw = new StreamWriter(@"E:\links.txt");
+			System.IO.StreamWriter sw = new StreamWriter(Stream.Null);
 			for(tmpi=0;tmpi<linkSet.Count;tmpi++)
 			{
 				LinkEle ele = (LinkEle)linkSet[tmpi] ;
@@ -491,7 +496,7 @@ namespace SpiderLib
 			}
 
 			//store the srcs
-			System.IO.StreamWriter sw = new StreamWriter(@"E:\srcs.txt");
+			System.IO.StreamWriter sw = new StreamWriter(Stream.Null);
 			for(int tmpi=0;tmpi<srcSet.Count;tmpi++)
 			{
 				SrcEle ele = (SrcEle)srcSet[tmpi] ;
@@ -724,6 +729,7 @@ namespace SpiderLib
 				_links = FetchLinks();
 				_srcs = FetchSrcs();
 				_title = FetchTitle();
+				_text = FetchText();
 				_dir = GetDir() ;
 				return true ;
 			}

@@ -131,8 +131,7 @@ namespace SpiderLib {
 			int i;
 			for( i = 0 ; i< _workerNum ; i++)
 			{
-				if(_recordInfo)
-					_sw[i] = new SpiderWorker(taskInfo , _lm , _rp , _infRec ) ;
+				_sw[i] = new SpiderWorker(taskInfo , _lm , _rp , _infRec ) ;
 				_threads[i] = new Thread(new ThreadStart(_sw[i].Download));
 				_threads[i].Name = "thread" + i ;
 			}

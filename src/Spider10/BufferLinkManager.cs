@@ -8,6 +8,7 @@ namespace SpiderLib
         //constructor BufferLinkManager()
         public BufferLinkManager(ArrayList startList)
         {
+            ImportUrls(startList);
         }
     }
 }

@@ -8,6 +8,7 @@ namespace SpiderLib
         //constructor NormalLinkManager()
         public NormalLinkManager(ArrayList startList)
         {
+            ImportUrls(startList);
         }
     }
 }

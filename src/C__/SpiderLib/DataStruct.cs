@@ -30,10 +30,12 @@ namespace SpiderLib
     /// <summary>
     /// 用于记录数据实体的记录。
     /// page存放网址数据实体的内容。
+    /// link存放网页对应的链接元素。
     /// </summary>
     public struct InfoRecd
     {
         public PageInfo page;
+        public LinkEle link;
     }
     //---------------------------------------------------//
     /// <summary>
