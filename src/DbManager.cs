@@ -511,7 +511,7 @@ namespace SpiderLib
 		}
 		public DataSet GetSelectedDataSet(string strCmd, string tableName)//此方法相当于GetSelectedData，只不过返回值不一样
 		{
-			return null ;
+			return GetSelectedData(strCmd, tableName).table.DataSet ;
 		}
 
 		public bool UpdateBlockInfo(string newSource, int blockId)

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.Collections;
@@ -48,7 +49,7 @@ namespace SpiderLib
 			#endregion
 
 			if (!SqlConn.connected)
-				SqlConn.GetConnection("sa", "", "test", "dbhost.example");
+				SqlConn.GetConnection("sa", "", "test", ConfigurationManager.AppSettings["dbServer"] ?? "dbhost.example");
 			if (!SqlConn.connected)
 				MessageBox.Show("无法与数据库相连");
 		}

@@ -15,6 +15,7 @@ namespace SpiderLib.SqlWorker
 			string strCom = "Select * from " + tableName;
 			SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(strCom, SqlConn.sqlCon);
 			SqlCommandBuilder sqlComBuilder = new SqlCommandBuilder(sqlDataAdapter);
+			sqlDataAdapter.MissingSchemaAction = MissingSchemaAction.AddWithKey;
 			DataSet thisDataSet = new DataSet();
 			sqlDataAdapter.Fill(thisDataSet, tableName);
 			DataRow thisRow;
