@@ -1,3 +1,5 @@
+using System.Collections;
+
 namespace SpiderLib
 {
     //class DBManager
@@ -19,6 +21,12 @@ namespace SpiderLib
         //function SaveFileInfo
         public void SaveFileInfo(string dbStr, string sourceCode)
         { 
+            SqlDbManager dbManager = new SqlDbManager();
+            dbManager.OpenConnection(dbStr);
+            ArrayList datas = new ArrayList();
+            datas.Add(new TwinEle("sourceCode", sourceCode));
+            dbManager.SaveData(datas, "FileInfo");
+            dbManager.CloseConnection();
         }
     }
 }

@@ -37,7 +37,7 @@ namespace SpiderLib
                 string str = sr.ReadLine();
                 while (str != null)
                 {
-                    string[] strArray = str.Split('-');
+                    string[] strArray = str.Split(new char[] { '-' }, 2);
                     if (strArray[0] == "taskName")
                     {
                         _task.taskName = strArray[1];
@@ -61,7 +61,42 @@ namespace SpiderLib
                     else if (strArray[0] == "dbInfo")
                     {
                         string[] dbStrArray = strArray[1].Split(',');
-                        DBInformation dbInfo = new DBInformation(dbStrArray[0], dbStrArray[1], dbStrArray[2], dbStrArray[3]);
+                        _task.dbInfo = new DBInformation(dbStrArray[0], dbStrArray[1], dbStrArray[2], dbStrArray[3]);
+                        str = sr.ReadLine();
+                    }
+                    else if (strArray[0] == "offline")
+                    {
+                        _task.offline = Convert.ToBoolean(strArray[1]);
+                        str = sr.ReadLine();
+                    }
+                    else if (strArray[0] == "searchDepth")
+                    {
+                        _task.searchDepth = Convert.ToInt32(strArray[1], 10);
+                        str = sr.ReadLine();
+                    }
+                    else if (strArray[0] == "taskNote")
+                    {
+                        _task.note = strArray[1];
+                        str = sr.ReadLine();
+                    }
+                    else if (strArray[0] == "pageProSetting" && strArray[1] == "Begin")
+                    {
+                        _task.pageProSetting = new PageProSetting();
+                        str = sr.ReadLine();
+                    }
+                    else if (strArray[0] == "textProSetting" && strArray[1] == "Begin")
+                    {
+                        _task.pageProSetting.textProSetting = new TextProSetting();
+                        str = sr.ReadLine();
+                    }
+                    else if (str.StartsWith("FilterAdv:"))
+                    {
+                        _task.pageProSetting.textProSetting.filterAdv = Convert.ToBoolean(str.Substring("FilterAdv:".Length));
+                        str = sr.ReadLine();
+                    }
+                    else if (str.StartsWith("SaveStr:"))
+                    {
+                        _task.pageProSetting.textProSetting.saveStr = str.Substring("SaveStr:".Length);
                         str = sr.ReadLine();
                     }
                     else if (strArray[0] == "startPos" && strArray[1] == "Begin")
@@ -109,7 +144,7 @@ namespace SpiderLib
         }
 
         //public function SaveTask
-        public void SaveTask(Task task)
+        public override void SaveTask(Task task)
         { 
             if(_fileWorker == null)
                 _fileWorker = new FileWorker();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 
 
@@ -18,16 +19,58 @@ namespace SpiderLib
         //function Run
         public virtual void Run()
         {
+            if (_spiderWorkers == null || _linkManager == null)
+                throw new Exception("SpiderLib.Spider::Run():对象没有初始化");
+
+            _state = SpiderState.running;
+            _waitingWorkerList = new ArrayList();
+            for (int i = 0; i < _spiderWorkers.Length; i++)
+            {
+                _spiderWorkers[i].BindPageProcessor(_pageProcessor);
+                _spiderWorkers[i].on_NoTaskLoad += new SpiderWorkerEventHandler(OnSpiderWorker_Idle);
+                _spiderWorkers[i].on_TaskComplete += new SpiderWorkerEventHandler(OnSpiderWorker_Idle);
+                _spiderWorkers[i].Run();
+            }
+
+            LinkEle link;
+            while (_state == SpiderState.running && _waitingWorkerList.Count > 0 && (link = _linkManager.GetLink()) != null)
+            {
+                SpiderWorker worker = (SpiderWorker)_waitingWorkerList[0];
+                _waitingWorkerList.RemoveAt(0);
+                try
+                {
+                    worker.LoadTask(link.link);
+                    _spiderRecorder.WriteWorkingLog(link.link);
+                }
+                catch (Exception ex)
+                {
+                    _spiderRecorder.WriteErrorLog(link.link + " " + ex.Message);
+                }
+            }
+
+            for (int i = 0; i < _spiderWorkers.Length; i++)
+            {
+                _spiderWorkers[i].on_NoTaskLoad -= new SpiderWorkerEventHandler(OnSpiderWorker_Idle);
+                _spiderWorkers[i].on_TaskComplete -= new SpiderWorkerEventHandler(OnSpiderWorker_Idle);
+            }
+        }
+
+        private void OnSpiderWorker_Idle(object sender)
+        {
+            _waitingWorkerList.Add(sender);
         }
 
         //function Stop
         public void Stop()
         {
+            _state = SpiderState.stop;
+            _linkManager.Clear();
         }
 
         //function Pause
         public void Pause()
         {
+            _state = SpiderState.pause;
         }
 
         //function LoadTask
@@ -38,6 +81,8 @@ namespace SpiderLib
         //function ImportStartList
         public void ImportStartList(ArrayList list)
         {
+            _startList = list;
+            _linkManager.ImportUrls(list);
         }
 
         //function ImportSpiderWorkers

@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Text;
+
 namespace SpiderLib
 {
     //class SpiderRecorder
@@ -30,11 +34,23 @@ namespace SpiderLib
         //function WriteErrorLog
         public void WriteErrorLog(string errorInfo)
         {
+            WriteLog("errorLog.txt", errorInfo);
         }
 
         //function WriteWorkingLog
         public void WriteWorkingLog(string workingInfo)
         {
+            WriteLog("workingLog.txt", workingInfo);
+        }
+
+        private void WriteLog(string fileName, string info)
+        {
+            if (!_open)
+                return;
+            lock (this)
+            {
+                File.AppendAllText(fileName, DateTime.Now.ToString() + " " + info + Environment.NewLine, Encoding.Default);
+            }
         }
     }
 }

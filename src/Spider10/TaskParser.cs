@@ -47,7 +47,7 @@ namespace SpiderLib
         }
 
         //function SaveTask
-        public void SaveTask(Task task)
+        public virtual void SaveTask(Task task)
         {
         }
 
@@ -76,6 +76,13 @@ namespace SpiderLib
             _spiderRecorder.open = true;
             _spiderRecorder.useDb = false;
             _spider.ImportSpiderRecorder(_spiderRecorder); 
+
+            if (_task.pageProSetting != null)
+            {
+                _pageProcessor = new PageProcessor();
+                _pageProcessor.ImportPageProSetting(_task.pageProSetting);
+            }
+            _spider.ImportPageProcessor(_pageProcessor);
 
             spider = _spider;
         }
