@@ -20,7 +20,7 @@ trap 'kill $stub; rm -rf "$db"' EXIT
 until grep -q listening "$db/stub.log"; do kill -0 $stub; sleep 0.2; done
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 status=0
-mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" tests/SpiderLib.Tests/bin/Debug/net48/SpiderLib.Tests.dll > "$db/tests.log" 2>&1 || status=$?
+timeout 900 mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" tests/SpiderLib.Tests/bin/Debug/net48/SpiderLib.Tests.dll > "$db/tests.log" 2>&1 || status=$?
 cat "$db/tests.log"
 sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$db/tests.log" |
     { read total errors failed skipped; echo "$((total - failed - skipped)) passed, $((failed + errors)) failed, $skipped skipped"; }

@@ -118,6 +118,7 @@ namespace SpiderLib
                 string sFile = _curLink.originlink.GetHashCode().ToString() + ".html";
                 sFile = Path.Combine(bufferDir, sFile);
                 myWebClient.Dispose();
+                Directory.CreateDirectory(bufferDir);
                 StreamWriter sw = new StreamWriter(sFile, false, Encoding.Default);
                 sw.WriteLine("url=" + curLink.originlink );
                 sw.WriteLine("title=" + _curLink.text);
@@ -135,8 +136,8 @@ namespace SpiderLib
                 _state = TaskState.waiting;
                 if (null != downloadComplete)
                     downloadComplete(this, null);
-                Listen();
             }
+            Listen();
         }
         public void AddTask(LinkEle lEle)
         {
