@@ -309,6 +309,7 @@ namespace SpiderLib
 							fs.Write( bs , 0 , len ) ;
 					}while(len > 0);
 					fs.Close();
+					res.Close();
 					return true;
 				}
 				return false ;

@@ -18,13 +18,13 @@ namespace SpiderLib.Tests
             return site;
         }
 
-        static Reporter Crawl(Site site, int workers)
+        static Reporter Crawl(ArrayList startUrls, int workers)
         {
             TaskInformation info = new TaskInformation();
             info.searchDepth = 1;
             info.searchType = "instation";
             LinkManager lm = new LinkManager(null);
-            lm.ImportUrls(new ArrayList { site.root + "index.htm" });
+            lm.ImportUrls(startUrls);
             Reporter rp = new Reporter();
             Thread[] threads = new Thread[workers];
             for (int i = 0; i < workers; i++)
@@ -43,7 +43,7 @@ namespace SpiderLib.Tests
             using (Site site = MakeSite())
             using (new TempDir())
             {
-                Reporter rp = Crawl(site, 1);
+                Reporter rp = Crawl(new ArrayList { site.root + "index.htm" }, 1);
                 Assert.Equal(new ArrayList { site.root + "index.htm", site.root + "page.htm" }, rp.finishedLinks);
                 Assert.Equal(new ArrayList { site.root + "missing.htm" }, rp.failedLinks);
                 string index = File.ReadAllText(Path.Combine(site.folder, "index.htm"));
@@ -62,11 +62,15 @@ namespace SpiderLib.Tests
             using (Site site = MakeSite())
             using (new TempDir())
             {
-                site.pages.Remove("index.htm");
-                site.pages["index.htm"] = "<html><body><a href=\"page.htm\">p</a><a href=\"deep.htm\">d</a><img src=\"img.gif\"></body></html>";
-                Reporter rp = Crawl(site, 2);
+                ArrayList urls = new ArrayList();
+                for (int i = 0; i < 40; i++)
+                {
+                    site.pages["p" + i + ".htm"] = "<html><body><a href=\"page.htm\">p</a><img src=\"img.gif\"></body></html>";
+                    urls.Add(site.root + "p" + i + ".htm");
+                }
+                Reporter rp = Crawl(urls, 2);
                 Assert.Empty(rp.failedLinks);
-                Assert.Equal(3, rp.finishedLinks.Count);
+                Assert.Equal(41, rp.finishedLinks.Count);
             }
         }
     }

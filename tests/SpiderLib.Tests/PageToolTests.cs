@@ -43,7 +43,9 @@ namespace SpiderLib.Tests
                 site.pages["news/a.htm"] = "<html><head><title>News</title><base href=\"" + site.root + "\"></head>"
                     + "<body><script>var x = 1;</script><p>Hello <b>world</b></p>"
                     + "<a href=\"b.htm\">b</a> <a href=\"../page.htm\">up</a> <a href=\"http://other.example/\">o</a>"
-                    + "<img src=\"../img.gif\"></body></html>";
+                    + "<img src=\"../img.gif\"><img src=\"1.gif\"><img src=\"2.gif\"><img src=\"3.gif\"></body></html>";
+                for (int i = 1; i <= 3; i++)
+                    site.pages["news/" + i + ".gif"] = "GIF89a";
                 HtmlPage page = new HtmlPage(site.root + "news/a.htm");
                 Assert.True(page.LoadDocument(1));
                 Assert.True(page.Parse());
@@ -63,6 +65,8 @@ namespace SpiderLib.Tests
                 Assert.Contains("href=\"../../other.example/index.htm\"", saved);
                 Assert.Contains("src=\"../../" + site.folder + "/img.gif\"", saved);
                 Assert.Equal("GIF89a", File.ReadAllText(Path.Combine(site.folder, "img.gif")));
+                Assert.True(File.Exists(Path.Combine(site.folder, "news", "3.gif")));
+                Assert.True(new HtmlPage(site.root + "page.htm").LoadDocument(1));
             }
         }
 
