@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Threading;
 
 namespace SpiderLib
 {
@@ -8,6 +9,7 @@ namespace SpiderLib
         private Queue _links = new Queue();//待抓取的链接
         private Hashtable _knownUrls = new Hashtable();//已经交出过的url
         private Reporter _reporter;//报告器
+        private int _busyWorkers;//正在处理链接的耕耘机个数
 
         //constructor LinkManager()
         public LinkManager()
@@ -55,6 +57,26 @@ namespace SpiderLib
             }
         }
 
+        //function WaitLink
+        //交还处理完的链接finished，取下一个链接；别的耕耘机还在处理链接时等待它们带来的新链接
+        public LinkEle WaitLink(LinkEle finished)
+        {
+            lock (this)
+            {
+                if (finished != null)
+                {
+                    _busyWorkers--;
+                    Monitor.PulseAll(this);
+                }
+                while (_links.Count == 0 && _busyWorkers > 0)
+                    Monitor.Wait(this);
+                if (_links.Count == 0)
+                    return null;
+                _busyWorkers++;
+                return (LinkEle)_links.Dequeue();
+            }
+        }
+
         //function Clear
         public void Clear()
         {
@@ -62,6 +84,7 @@ namespace SpiderLib
             {
                 _links.Clear();
                 _knownUrls.Clear();
+                _busyWorkers = 0;
             }
         }
     }

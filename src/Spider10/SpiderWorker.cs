@@ -54,7 +54,7 @@ namespace SpiderLib
         //function Download
         public void Download()
         {
-            LinkEle link = _linkManager.GetLink();
+            LinkEle link = _linkManager.WaitLink(null);
             while (link != null)
             {
                 bool finished = true;
@@ -83,7 +83,7 @@ namespace SpiderLib
                     if (link.level + 1 <= _taskInfo.searchDepth)
                         _linkManager.ImportLinks(FilterLinks(), link.level + 1);
                 }
-                link = _linkManager.GetLink();
+                link = _linkManager.WaitLink(link);
             }
         }
 

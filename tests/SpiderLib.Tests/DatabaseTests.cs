@@ -131,5 +131,41 @@ namespace SpiderLib.Tests
                 Assert.True(File.Exists(page));
             }
         }
+
+        [Fact]
+        public void SpiderManagerPausesAndResumesCrawlFromOneStartPage()
+        {
+            using (Site site = new Site())
+            using (TempDir dir = new TempDir())
+            {
+                site.delay = 40;
+                string links = "";
+                for (int i = 0; i < 30; i++)
+                {
+                    site.pages["p" + i + ".htm"] = "<html><body>p</body></html>";
+                    links += "<a href=\"p" + i + ".htm\">p</a>";
+                }
+                site.pages["index.htm"] = "<html><body>" + links + "</body></html>";
+                string target = Path.Combine(dir.path, "target");
+                string folder = Path.Combine(target, site.folder);
+                SpiderManager sm = new SpiderManager();
+                sm.SetTaskID(SaveTask("pause", target, new ArrayList { site.root + "index.htm" }, "instation"));
+                sm.LoadTask();
+                sm.ExecuteTask();
+                for (int i = 0; i < 100 && (!Directory.Exists(folder) || Directory.GetFiles(folder).Length < 3); i++)
+                    Thread.Sleep(20);
+                sm.PauseTask();
+                Thread.Sleep(100);
+                int saved = Directory.GetFiles(folder).Length;
+                Thread.Sleep(500);
+                Assert.Equal(saved, Directory.GetFiles(folder).Length);
+                Assert.True(saved < 31);
+                sm.StartTask();
+                for (int i = 0; i < 100 && Directory.GetFiles(folder).Length < 31; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(31, Directory.GetFiles(folder).Length);
+                sm.StopTask();
+            }
+        }
     }
 }

@@ -17,6 +17,7 @@ namespace SpiderLib.Tests
         readonly HttpListener _listener = new HttpListener();
         public readonly Hashtable pages = new Hashtable();
         public readonly string root;
+        public int delay;// milliseconds the site takes over each request
 
         public Site()
         {
@@ -43,6 +44,7 @@ namespace SpiderLib.Tests
                 while (true)
                 {
                     HttpListenerContext ctx = _listener.GetContext();
+                    Thread.Sleep(delay);
                     string body = (string)pages[ctx.Request.Url.AbsolutePath.TrimStart('/')];
                     if (body == null)
                         ctx.Response.StatusCode = 404;
