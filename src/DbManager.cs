@@ -229,7 +229,7 @@ namespace SpiderLib
 			{
 				readObj = cmd.ExecuteReader( );
             
-				if(readObj.Read())
+				if(readObj.Read() && !readObj.IsDBNull(0))
 					iRet = readObj.GetInt32(0);
 			}
 			catch(Exception e)
@@ -262,9 +262,10 @@ namespace SpiderLib
                 _sqlCon.Open();
             }
         }
-        catch
+        catch(Exception e)
         {
-            
+            e.Source = "DbManager.OpenConnection()";
+            throw e;
         }
 
         }
@@ -374,6 +375,7 @@ namespace SpiderLib
 			catch(Exception e)
 			{
 				e.Source = "DbManager.ReadSingleColumnData()";
+				throw e;
 			}
 			ArrayList arr = new ArrayList();
 			SqlDataReader redDr = null;//数据读取器
@@ -418,6 +420,7 @@ namespace SpiderLib
 			catch(Exception e)
 			{
 				e.Source = "DbManager.ReadResult()";
+				throw e;
 			}
 			ArrayList arr = new ArrayList();
 			SqlDataReader redDr = null;//数据读取器
@@ -480,7 +483,7 @@ namespace SpiderLib
 				{
 					if (redDr.Read())
 					{
-						object[] objs =new object[20];
+						object[] objs =new object[redDr.FieldCount];
 						int len = redDr.GetValues (objs );
 						for (int i =0 ;i<len;i++)
 						{
@@ -664,6 +667,7 @@ namespace SpiderLib
 			{
 				e.Source = "DbManager.SaveData()";
 			    string 	msg = e.Message ;
+				throw e;
 			}
 			finally
 			{

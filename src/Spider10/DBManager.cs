@@ -23,10 +23,16 @@ namespace SpiderLib
         { 
             SqlDbManager dbManager = new SqlDbManager();
             dbManager.OpenConnection(dbStr);
-            ArrayList datas = new ArrayList();
-            datas.Add(new TwinEle("sourceCode", sourceCode));
-            dbManager.SaveData(datas, "FileInfo");
-            dbManager.CloseConnection();
+            try
+            {
+                ArrayList datas = new ArrayList();
+                datas.Add(new TwinEle("sourceCode", sourceCode));
+                dbManager.SaveData(datas, "FileInfo");
+            }
+            finally
+            {
+                dbManager.CloseConnection();
+            }
         }
     }
 }

@@ -170,9 +170,8 @@ namespace SpiderLib
                 wld.WriteLine("savePos-" + task.targetPos);
                 wld.WriteLine("threadNum-" + task.threadNum.ToString());
                 wld.WriteLine("taskNote-" + task.note);
-                DBInformation dbInfo = new DBInformation("dbhost.example","spider","sa","<password>");
-                task.dbInfo = dbInfo;
-                wld.WriteLine("dbInfo-" + task.dbInfo.serverName + "," + task.dbInfo.dbName + "," + task.dbInfo.userName + "," + task.dbInfo.passWord);
+                if (task.dbInfo != null)
+                    wld.WriteLine("dbInfo-" + task.dbInfo.serverName + "," + task.dbInfo.dbName + "," + task.dbInfo.userName + "," + task.dbInfo.passWord);
 
                 wld.WriteLine("startPos-Begin");
                 if (task.startUrls == null)

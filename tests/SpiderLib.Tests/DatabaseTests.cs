@@ -12,7 +12,8 @@ namespace SpiderLib.Tests
 {
     public class DatabaseTests
     {
-        public static readonly string connectionString = "Data Source=" + ConfigurationManager.AppSettings["dbServer"] + ";User ID=sa;Password=;Initial Catalog=test";
+        public static readonly string connectionString = "Data Source=" + ConfigurationManager.AppSettings["dbServer"] + ";User ID=" + ConfigurationManager.AppSettings["dbUser"]
+            + ";Password=" + ConfigurationManager.AppSettings["dbPassword"] + ";Initial Catalog=test";
 
         // saves a task through SqlWriter, the way a caller does, and returns its id
         public static int SaveTask(string name, string targetPos, ArrayList urls, string searchType)
@@ -59,6 +60,16 @@ namespace SpiderLib.Tests
             Assert.Equal(id, byPosition.taskID);
             Assert.Equal("news", byPosition.taskName);
             Assert.Equal("global", byPosition.searchType);
+
+            int bare = SaveTask("bare", "/tmp/bare", new ArrayList { "http://c.example/" }, "global");
+            SqlDbManager db = new SqlDbManager();
+            db.OpenConnection(connectionString);
+            db.ExecuteCommand("update TaskInfo set taskNote=NULL, targetPos=NULL where taskID=" + bare);
+            TaskReader bareReader = new TaskReader();
+            bareReader.ImportTask(bare);
+            Assert.Equal("bare", bareReader.taskInfo.taskName);
+            Assert.Null(bareReader.taskInfo.taskNote);
+            Assert.Equal(new ArrayList { "http://c.example/" }, bareReader.startList.startUrls);
         }
     
         [Fact]
@@ -83,6 +94,8 @@ namespace SpiderLib.Tests
             db.OpenConnection(connectionString);
             db.SaveData(new ArrayList { new TwinEle("oldSource", "a"), new TwinEle("newSource", "b") }, "blockInfo");
             int id = db.GetMaxId("blockInfo");
+            db.ExecuteCommand("create table EmptyTable (id int)");
+            Assert.Equal(-1, db.GetMaxId("EmptyTable"));
             Assert.True(db.UpdateBlockInfo("c", id));
             ArrayList record = db.GetARecord("select oldSource, newSource from blockInfo where id=" + id);
             Assert.Equal("oldSource", ((TwinEle)record[0]).name);
@@ -105,11 +118,13 @@ namespace SpiderLib.Tests
         }
 
         [Fact]
-        public void QueryOnMissingTableIsSqlException()
+        public void FailedCallsThrowToTheCaller()
         {
             SqlDbManager db = new SqlDbManager();
             db.OpenConnection(connectionString);
             Assert.Throws<SqlException>(() => db.GetSelectedTable("select * from NoSuchTable"));
+            Assert.Throws<ArgumentException>(() => db.SaveData(new ArrayList { new TwinEle("noSuchColumn", "a") }, "blockInfo"));
+            Assert.Throws<ArgumentException>(() => new SqlDbManager().OpenConnection("no such key=1"));
         }
 
         [Fact]

@@ -32,6 +32,7 @@ namespace SpiderLib.Tests
                 task.pageProSetting.textProSetting = new TextProSetting();
                 task.pageProSetting.textProSetting.filterAdv = true;
                 task.pageProSetting.textProSetting.saveStr = "file:text.txt";
+                task.dbInfo = new DBInformation("db.example", "crawl", "reader", "secret");
                 TaskParserFactory.CreateTaskParser(TaskParserType.ini).SaveTask(task);
 
                 TaskParser parser = TaskParserFactory.CreateTaskParser(TaskParserType.ini);
@@ -46,11 +47,17 @@ namespace SpiderLib.Tests
                 Assert.Equal(SearchType.customize, back.searchType);
                 Assert.True(back.offline);
                 Assert.Equal("a note - with a dash", back.note);
-                Assert.Equal("dbhost.example", back.dbInfo.serverName);
-                Assert.Equal("spider", back.dbInfo.dbName);
+                Assert.Equal("db.example", back.dbInfo.serverName);
+                Assert.Equal("secret", back.dbInfo.passWord);
                 Assert.Equal(task.startUrls, back.startUrls);
                 Assert.True(back.pageProSetting.textProSetting.filterAdv);
                 Assert.Equal("file:text.txt", back.pageProSetting.textProSetting.saveStr);
+
+                task.dbInfo = null;
+                TaskParserFactory.CreateTaskParser(TaskParserType.ini).SaveTask(task);
+                parser = TaskParserFactory.CreateTaskParser(TaskParserType.ini);
+                parser.ParseTask(Path.Combine(target, "sys", "taskSetting.ini"), out spider);
+                Assert.Null(parser.task.dbInfo);
             }
         }
 

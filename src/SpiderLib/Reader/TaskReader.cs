@@ -49,7 +49,7 @@ namespace SpiderLib
 			#endregion
 
 			if (!SqlConn.connected)
-				SqlConn.GetConnection("sa", "", "test", ConfigurationManager.AppSettings["dbServer"] ?? "dbhost.example");
+				SqlConn.GetConnection(ConfigurationManager.AppSettings["dbUser"], ConfigurationManager.AppSettings["dbPassword"], "test", ConfigurationManager.AppSettings["dbServer"] ?? "dbhost.example");
 			if (!SqlConn.connected)
 				MessageBox.Show("无法与数据库相连");
 		}
@@ -67,27 +67,36 @@ namespace SpiderLib
 			SqlCommand command = new SqlCommand(strcom, SqlConn.sqlCon);
 			command.Parameters.AddWithValue("@listID", listID);
 			SqlDataReader reader = command.ExecuteReader();
+			_startList.startUrls = new System.Collections.ArrayList();
 			
-			while (reader.Read())
+			try
 			{
-				for (int i = 0; i < reader.FieldCount; i++)
+				while (reader.Read())
 				{
-					string key = reader.GetName(i);
-					Type keytype = reader.GetFieldType(i);
-					object value = reader.GetValue(i);
-
-					switch (key)
+					for (int i = 0; i < reader.FieldCount; i++)
 					{
-						case "listID":
-							_startList.listID = (int)value;
-							break;
-						case "startUrl":
-							_startList.startUrls.Add(value);
-							break;
+						string key = reader.GetName(i);
+						Type keytype = reader.GetFieldType(i);
+						object value = reader.GetValue(i);
+						if (value == DBNull.Value)
+							continue;
+
+						switch (key)
+						{
+							case "listID":
+								_startList.listID = (int)value;
+								break;
+							case "startUrl":
+								_startList.startUrls.Add(value);
+								break;
+						}
 					}
 				}
 			}
-			reader.Close();
+			finally
+			{
+				reader.Close();
+			}
 		}
 
 		public void ImportSpiderPlan(int planID)
@@ -97,67 +106,73 @@ namespace SpiderLib
 			command.Parameters.AddWithValue("@planID", planID);
 			SqlDataReader reader = command.ExecuteReader();
 			
-			while (reader.Read())
+			try
 			{
-				for (int i = 0; i < reader.FieldCount; i++)
+				while (reader.Read())
 				{
-					string key = reader.GetName(i);
-					Type keytype = reader.GetFieldType(i);
-					object value = reader.GetValue(i);
-
-					switch (key)
+					for (int i = 0; i < reader.FieldCount; i++)
 					{
-						case "planID":
-							_spiderPlan.planID = (int)value;
-							break;
-						case "planType":
-							if (value != DBNull.Value)
-								_spiderPlan.planType = (string)value;
-							break;
-						case "frequency":
-							if (value != DBNull.Value)
-								_spiderPlan.frequency = (string)value;
-							break;
-						case "dayFrequency":
-							if (value != DBNull.Value)
-								_spiderPlan.dayFrequency = (int)value;
-							break;
-						case "weekFrequency":
-							if (value != DBNull.Value)
-								_spiderPlan.weekFrequency = (int)value;
-							break;
-						case "monthFrequency":
-							if (value != DBNull.Value)
-								_spiderPlan.monthFrequency = (int)value;
-							break;
-						case "exeStartTime":
-							if (value != DBNull.Value)
-								_spiderPlan.exeStartTime = ((DateTime)value).ToString();
-							break;
-						case "exeEndTime":
-							if (value != DBNull.Value)
-								_spiderPlan.exeEndTime = ((DateTime)value).ToString();
-							break;
-						case "exeWeekDay":
-							if (value != DBNull.Value)
-								_spiderPlan.exeWeekDay = (string)value;
-							break;
-						case "exeMonthDay":
-							if (value != DBNull.Value)
-								_spiderPlan.exeMonthDay = (string)value;
-							break;
-						case "lastDateFrom":
-							if (value != DBNull.Value)
-								_spiderPlan.lastDateFrom = ((DateTime)value).ToString();
-							break;
-						case "lastDateTo":
-							if (value != DBNull.Value)
-								_spiderPlan.lastDateTo = ((DateTime)value).ToString();
-							break;
+						string key = reader.GetName(i);
+						Type keytype = reader.GetFieldType(i);
+						object value = reader.GetValue(i);
+
+						switch (key)
+						{
+							case "planID":
+								_spiderPlan.planID = (int)value;
+								break;
+							case "planType":
+								if (value != DBNull.Value)
+									_spiderPlan.planType = (string)value;
+								break;
+							case "frequency":
+								if (value != DBNull.Value)
+									_spiderPlan.frequency = (string)value;
+								break;
+							case "dayFrequency":
+								if (value != DBNull.Value)
+									_spiderPlan.dayFrequency = (int)value;
+								break;
+							case "weekFrequency":
+								if (value != DBNull.Value)
+									_spiderPlan.weekFrequency = (int)value;
+								break;
+							case "monthFrequency":
+								if (value != DBNull.Value)
+									_spiderPlan.monthFrequency = (int)value;
+								break;
+							case "exeStartTime":
+								if (value != DBNull.Value)
+									_spiderPlan.exeStartTime = ((DateTime)value).ToString();
+								break;
+							case "exeEndTime":
+								if (value != DBNull.Value)
+									_spiderPlan.exeEndTime = ((DateTime)value).ToString();
+								break;
+							case "exeWeekDay":
+								if (value != DBNull.Value)
+									_spiderPlan.exeWeekDay = (string)value;
+								break;
+							case "exeMonthDay":
+								if (value != DBNull.Value)
+									_spiderPlan.exeMonthDay = (string)value;
+								break;
+							case "lastDateFrom":
+								if (value != DBNull.Value)
+									_spiderPlan.lastDateFrom = ((DateTime)value).ToString();
+								break;
+							case "lastDateTo":
+								if (value != DBNull.Value)
+									_spiderPlan.lastDateTo = ((DateTime)value).ToString();
+								break;
+						}
 					}
 				}
 			}
-			reader.Close();
+			finally
+			{
+				reader.Close();
+			}
 		}
 
 		public void ImportTaskInfo(int taskID)
@@ -167,46 +182,54 @@ namespace SpiderLib
 			command.Parameters.AddWithValue("@taskID", taskID);
 			SqlDataReader reader = command.ExecuteReader();
 			
-			while (reader.Read())
+			try
 			{
-				for (int i = 0; i < reader.FieldCount; i++)
+				while (reader.Read())
 				{
-					string key = reader.GetName(i);
-					object value = reader.GetValue(i);
-
-					switch (key)
+					for (int i = 0; i < reader.FieldCount; i++)
 					{
-						case "taskID":
-							_taskInfo.taskID = (int)value;
-							break;
-						case "taskName":
-							_taskInfo.taskName = (string)value;
-							break;
-						case "planID":
-							_taskInfo.planID = (int)value;
-							break;
-						case "listID":
-							_taskInfo.listID = (int)value;
-							break;
-						case "targetPos":
-							_taskInfo.targetPos = (string)value;
-							break;
-						case "threadNum":
-							_taskInfo.threadNum = (int)value;
-							break;
-						case "searchDepth":
-							_taskInfo.searchDepth = (int)value;
-							break;
-						case "searchType":
-							_taskInfo.searchType = (string)value;
-							break;
-						case "taskNote":
-							_taskInfo.taskNote = (string)value;
-							break;
+						string key = reader.GetName(i);
+						object value = reader.GetValue(i);
+						if (value == DBNull.Value)
+							continue;
+
+						switch (key)
+						{
+							case "taskID":
+								_taskInfo.taskID = (int)value;
+								break;
+							case "taskName":
+								_taskInfo.taskName = (string)value;
+								break;
+							case "planID":
+								_taskInfo.planID = (int)value;
+								break;
+							case "listID":
+								_taskInfo.listID = (int)value;
+								break;
+							case "targetPos":
+								_taskInfo.targetPos = (string)value;
+								break;
+							case "threadNum":
+								_taskInfo.threadNum = (int)value;
+								break;
+							case "searchDepth":
+								_taskInfo.searchDepth = (int)value;
+								break;
+							case "searchType":
+								_taskInfo.searchType = (string)value;
+								break;
+							case "taskNote":
+								_taskInfo.taskNote = (string)value;
+								break;
+						}
 					}
 				}
 			}
-			reader.Close();
+			finally
+			{
+				reader.Close();
+			}
 		}
 	}
 }
