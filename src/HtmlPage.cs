@@ -219,7 +219,7 @@ namespace SpiderLib
 			int i = input.LastIndexOf("http://");
 			if( i > 0)
 				input = input.Remove(0,i) ;
-			if (input.IndexOf("http://") < 0)
+			if (input.IndexOf("http://") < 0 && input.IndexOf("https://") < 0)
 				{
 					if (input.StartsWith("../")) 
 						{
@@ -295,24 +295,26 @@ namespace SpiderLib
 			try
 			{
 				HttpWebRequest req = (HttpWebRequest)WebRequest.Create( url );
-				HttpWebResponse res = (HttpWebResponse)req.GetResponse() ;
-				if( req.HaveResponse )
+				using( HttpWebResponse res = (HttpWebResponse)req.GetResponse() )
 				{
-					byte[] bs = new byte[1024] ;
-					int len = 0 ;
-					System.IO.Stream os = res.GetResponseStream() ;
-					System.IO.FileStream fs = new FileStream( fileName , FileMode.Create );
-					do 
+					if( req.HaveResponse )
 					{
-						len = os.Read( bs , 0 , bs.Length ) ;
-						if( len > 0)
-							fs.Write( bs , 0 , len ) ;
-					}while(len > 0);
-					fs.Close();
-					res.Close();
-					return true;
+						byte[] bs = new byte[1024] ;
+						int len = 0 ;
+						System.IO.Stream os = res.GetResponseStream() ;
+						using( System.IO.FileStream fs = new FileStream( fileName , FileMode.Create ) )
+						{
+							do 
+							{
+								len = os.Read( bs , 0 , bs.Length ) ;
+								if( len > 0)
+									fs.Write( bs , 0 , len ) ;
+							}while(len > 0);
+						}
+						return true;
+					}
+					return false ;
 				}
-				return false ;
 			}
 			catch(Exception)
 			{
@@ -547,7 +549,7 @@ namespace SpiderLib
 				 "<[^>]*>", "") ;
 
 			html = Regex.Replace(html,
-				@"&(copy|#169);|&(quot|#34);|&(amp|#38);|&(lt|#60);&(gt|#62);|&(nbsp|#160);|&(iexcl|#161);|&(cent|#162);|&(pound|#163);|&middot;"
+				@"&(copy|#169);|&(quot|#34);|&(amp|#38);|&(lt|#60);|&(gt|#62);|&(nbsp|#160);|&(iexcl|#161);|&(cent|#162);|&(pound|#163);|&middot;"
 				," " );
 
 			html = html.Replace("\t"," ");
@@ -590,7 +592,9 @@ namespace SpiderLib
 				{
 					originLink = "href=/" ;
 					//banking for a single '/' indicating the root ,as 'http://www.***.com/'
-					offset = message.IndexOf(originLink , offset + 1) + 5;
+					offset = message.IndexOf(originLink , offset + 1);
+					if(offset != -1)
+						offset += 5;
 				}
 				else 
 					offset = message.IndexOf(originLink , offset + 1);
@@ -628,16 +632,17 @@ namespace SpiderLib
 			}
 
 			// remove the base tag
-			int basei = message.ToLower().IndexOf("base");
-			if(basei != -1)
+			Match baseTag = Regex.Match(message, @"<base\b", RegexOptions.IgnoreCase);
+			int basei = baseTag.Index + 1;
+			if(baseTag.Success)
 			{
 				
-				int leftIndex = 0 ;
+				int leftIndex = -1 ;
 				int rightIndex = 0 ;
 				int lefti = 1 ;
 				int righti = 1 ;
 
-				while(leftIndex == 0)
+				while(leftIndex == -1)
 					if(message[basei-lefti] != '<')
 						lefti++;
 					else
@@ -689,22 +694,23 @@ namespace SpiderLib
 			try
 			{
 				HttpWebRequest req = (HttpWebRequest)WebRequest.Create( _baseUrl );
-				HttpWebResponse res = (HttpWebResponse)req.GetResponse() ;
-
-				_length = res.ContentLength ;
-				_type = res.ContentType ;
-				_lastUpdateDate = res.LastModified.Date.ToShortDateString() ;
-				_lastUpdateTime = res.LastModified.TimeOfDay.ToString() ;
-
-				System.IO.StreamReader sr = new StreamReader( res.GetResponseStream(), Encoding.Default ) ;
-				_sourceCode = sr.ReadToEnd() ;
-				string tmpstr = AutoDirectStr(_sourceCode) ;
-				if( tmpstr != "" )
+				using( HttpWebResponse res = (HttpWebResponse)req.GetResponse() )
 				{
-					_baseUrl = tmpstr ;
-					LoadDocument();
+					_length = res.ContentLength ;
+					_type = res.ContentType ;
+					_lastUpdateDate = res.LastModified.Date.ToShortDateString() ;
+					_lastUpdateTime = res.LastModified.TimeOfDay.ToString() ;
+
+					System.IO.StreamReader sr = new StreamReader( res.GetResponseStream(), Encoding.Default ) ;
+					_sourceCode = sr.ReadToEnd() ;
+					string tmpstr = AutoDirectStr(_sourceCode) ;
+					if( tmpstr != "" )
+					{
+						_baseUrl = tmpstr ;
+						LoadDocument();
+					}
+					sr.Close() ;
 				}
-				sr.Close() ;
 
 				_dlDate =  DateTime.Now.Date.ToShortDateString() ;
 				_dlTime = DateTime.Now.TimeOfDay.ToString() ;

@@ -105,39 +105,43 @@ namespace SpiderLib
         }
         private void Listen()
         {
-            while (_state == TaskState.waiting || _state == TaskState.notStarted)
-                Thread.Sleep(50);
-            try
+            while (true)
             {
-                if (null != downloadStart)
-                    downloadStart(this, null);
-                //get and cache page
-                WebClient myWebClient = new WebClient();
-                _sourceCode = Encoding.Default.GetString(myWebClient.DownloadData(_curLink.originlink));
-                // 1 cache html
-                string sFile = _curLink.originlink.GetHashCode().ToString() + ".html";
-                sFile = Path.Combine(bufferDir, sFile);
-                myWebClient.Dispose();
-                Directory.CreateDirectory(bufferDir);
-                StreamWriter sw = new StreamWriter(sFile, false, Encoding.Default);
-                sw.WriteLine("url=" + curLink.originlink );
-                sw.WriteLine("title=" + _curLink.text);
-                sw.WriteLine("level=" + _curLink.level);
-                sw.WriteLine("parentLink=" + _curLink.parentLink);
-                sw.Write(_sourceCode);
-                sw.Close();
+                while (_state == TaskState.waiting || _state == TaskState.notStarted || _state == TaskState.error)
+                    Thread.Sleep(50);
+                try
+                {
+                    if (null != downloadStart)
+                        downloadStart(this, null);
+                    //get and cache page
+                    using (WebClient myWebClient = new WebClient())
+                        _sourceCode = Encoding.Default.GetString(myWebClient.DownloadData(_curLink.originlink));
+                    // 1 cache html
+                    string sFile = _curLink.originlink.GetHashCode().ToString() + ".html";
+                    sFile = Path.Combine(bufferDir, sFile);
+                    Directory.CreateDirectory(bufferDir);
+                    using (StreamWriter sw = new StreamWriter(sFile, false, Encoding.Default))
+                    {
+                        sw.WriteLine("url=" + curLink.originlink );
+                        sw.WriteLine("title=" + _curLink.text);
+                        sw.WriteLine("level=" + _curLink.level);
+                        sw.WriteLine("parentLink=" + _curLink.parentLink);
+                        sw.Write(_sourceCode);
+                    }
+                }
+                catch (Exception e)
+                {
+                    string msg = e.Message;
+                    _state = TaskState.error;
+                }
+                finally
+                {
+                    if (_state != TaskState.error)
+                        _state = TaskState.waiting;
+                    if (null != downloadComplete)
+                        downloadComplete(this, null);
+                }
             }
-            catch (Exception e)
-            {
-                string msg = e.Message;
-            }
-            finally
-            {
-                _state = TaskState.waiting;
-                if (null != downloadComplete)
-                    downloadComplete(this, null);
-            }
-            Listen();
         }
         public void AddTask(LinkEle lEle)
         {
@@ -257,7 +261,10 @@ namespace SpiderLib
                     if (index == 0)
                         outLinks.Add(lEle);
                     else //将站点以外部分删除
+                    {
                         lEle.originlink = lEle.originlink.Remove(0, index);
+                        outLinks.Add(lEle);
+                    }
                 }
             }
             return outLinks;

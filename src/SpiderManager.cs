@@ -61,9 +61,9 @@ namespace SpiderLib {
 		private void Init() 
 		{
 			_tr = new TaskReader() ;
+			_rp = new Reporter() ;			
 			_lm = new LinkManager( _rp ) ;
 			_workerNum = 0 ;
-			_rp = new Reporter() ;			
 		}
 
 		/// <summary>
@@ -82,7 +82,6 @@ namespace SpiderLib {
 		{
 			_tr.ImportTask( _taskID );
 			_lm.ImportUrls( _tr.startList.startUrls );
-			_rp = new Reporter() ;
 			if(_recordInfo)
 			{
 				_infRec = new InfoRecd() ;
@@ -155,8 +154,7 @@ namespace SpiderLib {
 		public void PauseTask()
 		{
 			_status = "pause";
-			for( int i = 0 ; i<_workerNum ; i++)
-				_threads[i].Suspend() ;
+			_lm.paused = true ;
 		}
 
 		/// <summary>
@@ -165,8 +163,7 @@ namespace SpiderLib {
 		public void StartTask()
 		{
 			_status = "Executing" ; 
-			for( int i = 0 ; i<_workerNum ; i++)
-				_threads[i].Resume() ;
+			_lm.paused = false ;
 		}
 
 		/// <summary>

@@ -10,6 +10,7 @@ namespace SpiderLib
         private Hashtable _knownUrls = new Hashtable();//已经交出过的url
         private Reporter _reporter;//报告器
         private int _busyWorkers;//正在处理链接的耕耘机个数
+        private bool _paused;//暂停时不交出链接
 
         //constructor LinkManager()
         public LinkManager()
@@ -68,12 +69,26 @@ namespace SpiderLib
                     _busyWorkers--;
                     Monitor.PulseAll(this);
                 }
-                while (_links.Count == 0 && _busyWorkers > 0)
+                while ((_links.Count == 0 && _busyWorkers > 0) || _paused)
                     Monitor.Wait(this);
                 if (_links.Count == 0)
                     return null;
                 _busyWorkers++;
                 return (LinkEle)_links.Dequeue();
+            }
+        }
+
+        //property paused
+        //暂停时WaitLink不交出链接，直到恢复
+        public bool paused
+        {
+            set
+            {
+                lock (this)
+                {
+                    _paused = value;
+                    Monitor.PulseAll(this);
+                }
             }
         }
 

@@ -141,6 +141,9 @@ namespace SpiderLib.Tests
                 string page = Path.Combine(target, site.folder, "page.htm");
                 for (int i = 0; i < 100 && !File.Exists(page); i++)
                     Thread.Sleep(100);
+                Thread.Sleep(500);// the workers end once missing.htm has failed too
+                sm.PauseTask();
+                sm.StartTask();
                 sm.StopTask();
                 Assert.True(File.Exists(Path.Combine(target, site.folder, "index.htm")));
                 Assert.True(File.Exists(page));

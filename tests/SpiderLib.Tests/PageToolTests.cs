@@ -40,26 +40,30 @@ namespace SpiderLib.Tests
             using (Site site = CrawlTests.MakeSite())
             using (new TempDir())
             {
-                site.pages["news/a.htm"] = "<html><head><title>News</title><base href=\"" + site.root + "\"></head>"
+                site.pages["news/a.htm"] = "<html><head><title>News database</title><base href=\"" + site.root + "\"></head>"
                     + "<body><script>var x = 1;</script><p>Hello <b>world</b></p>"
                     + "<a href=\"b.htm\">b</a> <a href=\"../page.htm\">up</a> <a href=\"http://other.example/\">o</a>"
-                    + "<img src=\"../img.gif\"><img src=\"1.gif\"><img src=\"2.gif\"><img src=\"3.gif\"></body></html>";
+                    + "<img src=\"../img.gif\"><img src=\"1.gif\"><img src=\"2.gif\"><img src=\"3.gif\">"
+                    + "<a href=\"https://secure.example/x.htm\"></a><a href=\"/\"></a></body></html>";
                 for (int i = 1; i <= 3; i++)
                     site.pages["news/" + i + ".gif"] = "GIF89a";
                 HtmlPage page = new HtmlPage(site.root + "news/a.htm");
                 Assert.True(page.LoadDocument(1));
                 Assert.True(page.Parse());
-                Assert.Equal("News", page.title);
+                Assert.Equal("News database", page.title);
                 Assert.Equal("Hello worldb up o", page.text);
                 Assert.Equal(site.folder + "/news/a.htm", page.savePos);
                 Assert.Equal(site.root + "news/b.htm", ((LinkEle)page.links[1]).link);
                 Assert.Equal(site.root + "page.htm", ((LinkEle)page.links[2]).link);
+                Assert.Equal("https://secure.example/x.htm", ((LinkEle)page.links[4]).link);
                 Assert.Equal(site.root + "img.gif", ((SrcEle)page.srcs[0]).src);
 
                 page.DownloadPage();
                 page.DownloadFiles();
                 string saved = File.ReadAllText(page.savePos);
                 Assert.DoesNotContain("<base", saved);
+                Assert.Contains("<title>News database</title>", saved);
+                Assert.DoesNotContain("ChangeHere", saved);
                 Assert.Contains("href=\"../../" + site.folder + "/news/b.htm\"", saved);
                 Assert.Contains("href=\"../../" + site.folder + "/page.htm\"", saved);
                 Assert.Contains("href=\"../../other.example/index.htm\"", saved);
@@ -89,8 +93,16 @@ namespace SpiderLib.Tests
                 Assert.True(started.WaitOne(5000));
                 Assert.True(completed.WaitOne(5000));
                 Assert.Equal(site.pages["page.htm"], downloader.source);
+                Assert.Equal(TaskState.waiting, downloader.state);
                 string cache = Path.Combine(HttpDownloader.bufferDir, link.originlink.GetHashCode() + ".html");
                 Assert.StartsWith("url=" + link.originlink, File.ReadAllText(cache));
+
+                LinkEle missing = new LinkEle();
+                missing.originlink = site.root + "missing.htm";
+                downloader.AddTask(missing);
+                Assert.True(started.WaitOne(5000));
+                Assert.True(completed.WaitOne(5000));
+                Assert.Equal(TaskState.error, downloader.state);
 
                 downloader.Pause();
                 LinkEle next = new LinkEle();
@@ -136,7 +148,7 @@ namespace SpiderLib.Tests
         {
             LinkEle inside = Link("http://a.example/x.htm"), redirected = Link("http://r.example/?to=http://a.example/y.htm"), outside = Link("http://b.example/");
             ArrayList kept = new InStationLinkFilter("http://a.example/").FilterLink(new ArrayList { inside, redirected, outside });
-            Assert.Equal(new ArrayList { inside }, kept);
+            Assert.Equal(new ArrayList { inside, redirected }, kept);
             Assert.Equal("http://a.example/y.htm", redirected.originlink);
         }
 
