@@ -129,9 +129,8 @@ namespace SpiderLib
                         sw.Write(_sourceCode);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string msg = e.Message;
                     _state = TaskState.error;
                 }
                 finally
@@ -301,9 +300,8 @@ namespace SpiderLib
             {
                 c = lEle1.originlink.CompareTo(lEle2.originlink);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string msg = e.Message;
             }
             return c;
         }

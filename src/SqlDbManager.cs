@@ -422,7 +422,6 @@ namespace SpiderLib
 				e.Source = "DbManager.ReadResult()";
 				throw e;
 			}
-			ArrayList arr = new ArrayList();
 			SqlDataReader redDr = null;//数据读取器
 
 			try
@@ -532,8 +531,6 @@ namespace SpiderLib
 				throw e;
 			}
 			string tableName="blockInfo" ;
-			string old="oldSource";
-			string New="newSource";
 			SqlDataAdapter adapter = null;// 数据适配器
 			string strCmd;
 			SqlCommandBuilder bulider =null;
@@ -666,7 +663,6 @@ namespace SpiderLib
 			catch(Exception e)
 			{
 				e.Source = "DbManager.SaveData()";
-			    string 	msg = e.Message ;
 				throw e;
 			}
 			finally

@@ -76,7 +76,6 @@ namespace SpiderLib
 					for (int i = 0; i < reader.FieldCount; i++)
 					{
 						string key = reader.GetName(i);
-						Type keytype = reader.GetFieldType(i);
 						object value = reader.GetValue(i);
 						if (value == DBNull.Value)
 							continue;
@@ -113,7 +112,6 @@ namespace SpiderLib
 					for (int i = 0; i < reader.FieldCount; i++)
 					{
 						string key = reader.GetName(i);
-						Type keytype = reader.GetFieldType(i);
 						object value = reader.GetValue(i);
 
 						switch (key)
