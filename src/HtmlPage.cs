@@ -179,22 +179,21 @@ namespace SpiderLib
 		/// <returns></returns>
 		private bool IsHtmllLink(string filename)
 		{
-			string tmpstr = filename ;
 			if( 
-				tmpstr.EndsWith(".html") || 
-				tmpstr.EndsWith(".shtml") ||
-				tmpstr.EndsWith(".htm")  || 
-				tmpstr.EndsWith(".com")  || 
-				tmpstr.EndsWith(".cgi")  ||
-				tmpstr.EndsWith(".asp")  || 
-				tmpstr.EndsWith(".aspx") ||
-				tmpstr.EndsWith(".txt")  ||
-				tmpstr.EndsWith("/")
+				filename.EndsWith(".html") || 
+				filename.EndsWith(".shtml") ||
+				filename.EndsWith(".htm")  || 
+				filename.EndsWith(".com")  || 
+				filename.EndsWith(".cgi")  ||
+				filename.EndsWith(".asp")  || 
+				filename.EndsWith(".aspx") ||
+				filename.EndsWith(".txt")  ||
+				filename.EndsWith("/")
 				)
 				return true ;
-			else if(tmpstr.LastIndexOf('/') > tmpstr.LastIndexOf('.'))
+			else if(filename.LastIndexOf('/') > filename.LastIndexOf('.'))
 				return true ;
-			else if(!this.IsFileFormat(tmpstr))
+			else if(!this.IsFileFormat(filename))
 				return true;
 			else
 				return false ;
